@@ -147,7 +147,7 @@ namespace KalandKereso
 			{
 				progressBar1.Value+=1;
 				progressBar1.Refresh();
-				Kereso(xFile);
+				Kereso(System.IO.Path.GetFileName(xFile));
                 Application.DoEvents();
 			}
 			textBox1.Text="Processing data...";
@@ -215,10 +215,8 @@ namespace KalandKereso
 					{
 						if(xv.forcsi==xk.forcsi.Substring(0,4))
 						{
-							// Compares the turn as text with the three file-name digits. This
-							// matches only for turns 100-999, because 34.ToString() is "34", not
-							// "034".
-							xlezart=(xv.szam.ToString()==xk.forcsi.Substring(5,3));
+							// Compares the turn as three-digit text with the three file-name digits.
+							xlezart=(xv.szam.ToString("000")==xk.forcsi.Substring(5,3));
 						}
 					}
 					if(xlezart)
@@ -236,10 +234,9 @@ namespace KalandKereso
 								i=xf_hely.IndexOf(".");
 								xEvad=xf_hely.Substring(0,i);
 								// Rebuilds the file name of the earlier turn from the season
-								// prefix and the turn text. It uses an upper-case extension, so
-								// the equality below depends on how the stored file names are
-								// cased.
-								xEvad=xk.forcsi.Substring(0,5)+xEvad+".HTM";
+								// prefix and the turn text, with the extension as the search
+								// pattern spells it.
+								xEvad=xk.forcsi.Substring(0,5)+xEvad+".htm";
 								if(xkr.szam==k.szam && xkr.forcsi==xEvad)
 								{
 									xf.Write("\t"+xkr.szam.ToString()+"\t"+xkr.tvp.ToString());
@@ -350,7 +347,7 @@ namespace KalandKereso
                 // Takes the text after the adventure number up to the closing bracket. The
                 // replacements below leave only the cost digits for int.Parse, so a different
                 // phrase in the page throws here.
-                xs = Forcsi.Substring(j + 1, i - 4);
+                xs = Forcsi.Substring(j + 1, i - j - 1);
                 xs = xs.Replace(" kaland, összköltsége ", "");
                 xs = xs.Replace("TVP.", "");
                 o.tvp = int.Parse(xs);
@@ -436,7 +433,7 @@ namespace KalandKereso
             public int CompareTo(object obj)
             {
                 rndKaland ot = (rndKaland)obj;
-                int i=ot.forcsi.Substring(0,4).CompareTo(forcsi.Substring(0,4));
+                int i=forcsi.Substring(0,4).CompareTo(ot.forcsi.Substring(0,4));
                 if (i!=0)
                 {
                     return -i;
