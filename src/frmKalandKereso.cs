@@ -196,7 +196,7 @@ namespace KalandKereso
 			textBox1.Text="Writing output file...";
 			textBox1.Refresh();
 			progressBar1.Value=0;
-			System.IO.StreamWriter xf=new System.IO.StreamWriter("Kalandok.txt",false,System.Text.Encoding.Default);
+			using System.IO.StreamWriter xf=new System.IO.StreamWriter("Kalandok.txt",false,System.Text.Encoding.Default);
 			xf.WriteLine(System.DateTime.Now.ToString());
 			string xf_hely;
 			string[] xkorabban;
