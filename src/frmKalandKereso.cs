@@ -338,7 +338,6 @@ namespace KalandKereso
 
                 // The match sits a few characters after the "(" that opens the adventure entry;
                 // the six characters before it are searched for that bracket.
-                xs = Forcsi.Substring(i - 6, 6);
                 i = Forcsi.IndexOf("(", i-6,6);
                 Forcsi = Forcsi.Substring(i + 1);
                 j = Forcsi.IndexOf(".");
