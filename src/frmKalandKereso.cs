@@ -288,7 +288,6 @@ namespace KalandKereso
 			xs=xs.Replace(" </TD>","</TD>");
 			xs=xs.Replace("</TR> ","</TR>");
 			xs=xs.Replace(" </TR>","</TR>");
-			xs=xs.Replace("</TR>","</TR>");
 			if(xs.IndexOf("interrupted")<0)
 			{
 				xf="<SCRIPT>tableheadvekony3();</SCRIPT>";
